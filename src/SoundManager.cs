@@ -208,6 +208,28 @@ public class SoundManager : MonoBehaviour
 		PlayerPrefs.Save();
 	}
 
+	//BGM番号
+	public static class Bgm {
+		public const int part2 = 1;
+		public const int part3 = 2;
+	}
+
+	//SE番号
+	public static class Se {
+		public const int se00 = 0;
+		public const int se01 = 1;
+		public const int se02 = 2;
+		public const int se03 = 3;
+		public const int se04 = 4;
+		public const int se05 = 5;
+		public const int se06 = 6;
+		public const int se07 = 7;
+		public const int se08 = 8;
+		public const int se09 = 9;
+		public const int se10 = 10;
+		public const int se11 = 11;
+	}
+
 }
 
 //音量調節クラス
