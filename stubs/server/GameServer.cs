@@ -58,7 +58,7 @@ public class GameServer
                 {
                     Serve(listener.GetContext());
                 }
-                catch (Exception) when (!listener.IsListening)
+                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is IOException)
                 {
                 }
             }
