@@ -77,10 +77,13 @@ public static class Host
         return true;
     }
 
+    // An object scaled to nothing, or under such a parent, shows nothing.
+    static bool Scaled(Transform t) => t == null || (t.localScale.x != 0 && t.localScale.y != 0 && Scaled(t.parent));
+
     public static List<string> Look()
     {
         List<string> lines = new List<string>();
-        foreach (GameObject o in Active)
+        foreach (GameObject o in Active.Where(o => Scaled(o.transform)))
         {
             SpriteRenderer sr = o.GetComponent<SpriteRenderer>();
             Image img = o.GetComponent<Image>();

@@ -154,6 +154,7 @@ public static class Scenes
         gc.catObj = Cat("cat");
         gc.catObjL1 = Cat("catL1");
         gc.catObjL2 = Cat("catL2");
+        gc.catObjL2.AddComponent<MuseEnd>();
         gc.catObjB = Cat("catB");
         gc.fireObj = Paused(WorldSprite("fire", "fire", 200, 200));
         gc.kyakuObj1 = Cat("kyaku1");

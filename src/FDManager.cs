@@ -71,6 +71,8 @@ public class FDManager : MonoBehaviour {
 			SceneManager.LoadScene("Rank");
 			break;
 		case sceneid.instshow:
+			//インタースティシャル広告を表示してからリザルトへ
+			AdMob.interstitial.Show();
 			SceneManager.LoadScene("Result");
 			break;
 		}
