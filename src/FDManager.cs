@@ -68,7 +68,12 @@ public class FDManager : MonoBehaviour {
 			SceneManager.LoadScene("Result");
 			break;
 		case sceneid.rank:
-			SceneManager.LoadScene("Rank");
+			//ランキング登録（規約同意）が済むまでは登録画面へ
+			if(PlayerPrefs.GetInt("POLICYOK", 0) == 1){
+				SceneManager.LoadScene("Rank");
+			}else{
+				SceneManager.LoadScene("RankChk");
+			}
 			break;
 		case sceneid.instshow:
 			//インタースティシャル広告を表示してからリザルトへ
