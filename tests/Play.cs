@@ -42,15 +42,17 @@ public static class Play
         Engine.Start("Load");
         Assert.True(Until(() => Engine.SceneName == "Title", 5));
         Engine.Frame();
-        if (faded)
-        {
-            Scene("Title");
-        }
+        Assert.True(!faded || Until(() => !FDManager.nowFadeFlg, 2));
     }
+
+    // What the game printed since the last Serve.
+    public static StringWriter Output;
 
     // A fresh server stand-in that WWW is pointed at, or none.
     public static void Serve(bool withServer = true)
     {
+        Output = new StringWriter();
+        Console.SetOut(Output);
         Server?.Stop();
         Server = null;
         Environment.SetEnvironmentVariable("WWW_SERVER", null);
@@ -81,10 +83,11 @@ public static class Play
         return true;
     }
 
-    // Runs until that scene is loaded and its fade-in, which its Start begins, has ended.
+    // Runs until that scene is loaded anew and its fade-in, which its Start begins, has ended.
     public static void Scene(string name)
     {
-        Assert.True(Until(() => Engine.SceneName == name, 5), "no scene " + name);
+        Camera old = Camera.main;
+        Assert.True(Until(() => Engine.SceneName == name && Camera.main != old, 5), "no scene " + name);
         Engine.Frame();
         Assert.True(Until(() => !FDManager.nowFadeFlg, 2));
     }
