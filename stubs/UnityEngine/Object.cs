@@ -40,13 +40,14 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object =>
             Engine.ActiveComponents().OfType<T>().ToArray();
 
+        // A deep copy of a GameObject with its children and components, at the root.
         public static T Instantiate<T>(T original) where T : Object
         {
-            GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
+            GameObject source = (GameObject)(Object)original;
             GameObject copy = source.Copy(null);
             copy.name = source.name + "(Clone)";
             Engine.Activated(copy);
-            return original is GameObject ? (T)(Object)copy : (T)(Object)copy.components[source.components.IndexOf((Component)(Object)original)];
+            return (T)(Object)copy;
         }
     }
 
@@ -62,12 +63,9 @@ namespace UnityEngine
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
+        // Of the component types, only RectTransform is taken: it becomes the transform.
         public GameObject(string name = "GameObject", params Type[] components) : this(name, components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform())
         {
-            foreach (Type t in components.Where(t => !typeof(Transform).IsAssignableFrom(t)))
-            {
-                Attach((Component)Activator.CreateInstance(t));
-            }
         }
 
         GameObject(string name, Transform t)
@@ -99,15 +97,13 @@ namespace UnityEngine
             return copy;
         }
 
-        Component Attach(Component c)
+        public T AddComponent<T>() where T : Component, new()
         {
-            c.gameObject = this;
+            T c = new T { gameObject = this };
             components.Add(c);
             Engine.Created(c);
             return c;
         }
-
-        public T AddComponent<T>() where T : Component, new() => (T)Attach(new T());
 
         public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
 
