@@ -26,16 +26,17 @@ public static class Host
     public static bool Click(string method)
     {
         ButtonWire wire = Active.Select(o => o.GetComponent<ButtonWire>()).FirstOrDefault(w => w != null && w.method == method);
-        return wire != null && Tap(wire.gameObject.name);
+        return wire != null && Tap(wire.gameObject);
     }
 
     public static bool Tap(string name)
     {
         GameObject o = Active.FirstOrDefault(g => g.name == name);
-        if (o == null)
-        {
-            return false;
-        }
+        return o != null && Tap(o);
+    }
+
+    static bool Tap(GameObject o)
+    {
         Toggle toggle = o.GetComponent<Toggle>();
         ButtonWire wire = o.GetComponent<ButtonWire>();
         Press(ScreenPoint(o), () =>
