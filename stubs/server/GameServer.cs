@@ -126,8 +126,9 @@ public class GameServer
                 int id = PlayerFor(q["uid"]);
                 Player p = players[id];
                 p.Unit = q["unit"] ?? p.Unit;
+                DateTime week = WeekStart();
                 p.Best = Math.Max(p.Best, score);
-                p.WeekBest[WeekStart()] = Math.Max(p.WeekBest.GetValueOrDefault(WeekStart(), -1), score);
+                p.WeekBest[week] = Math.Max(p.WeekBest.GetValueOrDefault(week, -1), score);
                 return "success," + id;
             case "rankingSelect.php":
                 return Ranking(q["uid"], pl => pl.Best);
