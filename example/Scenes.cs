@@ -254,7 +254,7 @@ public static class Scenes
         rank.scViewW = Ui("ScrollViewW", ui, 270, -100);
         rank.scViewW.AddComponent<ScrollRect>();
         rank.scrollViewW = Ui("ContentW", rank.scViewW.transform);
-        rank.noDataTxt = Label("NoData", ui, 0, 0);
+        rank.noDataTxt = Label("NoData", ui, 0, 0, "ランキングを取得できませんでした");
         rank.noDataTxt.gameObject.SetActive(false);
 
         // The row templates stand outside the screen, as prefabs do.

@@ -128,6 +128,7 @@ public class RankingTests
         ToRanking("Rank");
         Assert.True(Play.Until(() => !RankListManager.noTapFlg, 2));
         Assert.True(Play.Shown("NoData"));
+        Assert.Equal("ランキングを取得できませんでした", Play.Text("NoData"));
         Assert.False(Play.Shown("Loading"));
         Assert.Empty(Rows("ContentT"));
     }
