@@ -82,7 +82,6 @@ namespace UnityEngine
             GameObject copy = new GameObject(name, (Transform)transform.Clone());
             copy.tag = tag;
             copy.active = active;
-            copy.transform.gameObject = copy;
             copy.transform.SetParentRaw(parent);
             foreach (Component c in components.Skip(1))
             {
