@@ -27,7 +27,8 @@ public class ServerTests
         Assert.Equal("success,2", Name(99, "B"));
         Score(2, 30);
         Score(1, 5);
-        Score(Name(0, "C").Length > 0 ? 3 : 0, 10);
+        Name(0, "C");
+        Score(3, 10);
         Assert.Equal("success,4", Score(0, 50));
         Assert.Equal("failure", Name(4, " "));
 
