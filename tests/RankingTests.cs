@@ -43,7 +43,8 @@ public class RankingTests
         Assert.Equal(1, PlayerPrefs.GetInt("POLICYOK"));
         Assert.Equal(1, PlayerPrefs.GetInt("RANKUID"));
         Play.Scene("Rank");
-        Assert.True(Play.Until(() => Play.Text("NameT") == "ななしのねこ", 2));
+        Assert.True(Play.Until(() => !RankListManager.noTapFlg, 2));
+        Assert.Equal("ななしのねこ", Play.Text("NameT"));
 
         Play.Click("tapCloseBtn");
         Play.Scene("Title");
