@@ -34,7 +34,7 @@ public class SetScale : MonoBehaviour {
 		//カメラのセットアングルの横幅を求める
 		float worldWidth = worldHeight / Screen.height * Screen.width;
 
-        worldHight = Screen.height;
+        worldHight = worldHeight;
 
         CommonItem.s = new Vector3(worldWidth, worldHeight,0);
 

@@ -46,6 +46,7 @@ public class GameTests
     public void CorrectPlateScoresAndTenInARowAddTimeAndAWrongPlateBlocksTaps()
     {
         ToGame();
+        Assert.Equal(2 * Camera.main.orthographicSize, SetScale.worldHight);
         Engine.Run(6);
         Play.SetField(game, "comboCnt", 9);
         string plate = Plate(true);
