@@ -218,9 +218,9 @@ public class NameInputManager : MonoBehaviour {
 
                 headNameTxt.text = str;
 
-                if (allTxt.Length > 1)
+                if (allTxt.Length > 1 && Int32.TryParse(allTxt[1], out int uid))
                 {
-                    PlayerPrefs.SetInt("RANKUID", Int32.Parse(allTxt[1]));
+                    PlayerPrefs.SetInt("RANKUID", uid);
                     PlayerPrefs.Save();
                 }
 

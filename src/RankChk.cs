@@ -156,9 +156,9 @@ public class RankChk : MonoBehaviour
             {
                 SlideIn(successPanel);
 
-                if (allTxt.Length > 1)
+                if (allTxt.Length > 1 && Int32.TryParse(allTxt[1], out int uid))
                 {
-                    PlayerPrefs.SetInt("RANKUID", Int32.Parse(allTxt[1]));
+                    PlayerPrefs.SetInt("RANKUID", uid);
                 }
 
                 // POLICYOK is written only here, after the server accepts the name.

@@ -282,8 +282,7 @@ public class ResultController : MonoBehaviour
 		} else if (www.isDone) {
 			
 			string[] data = (string[])www.text.Split(","[0]);
-			if (data[0] == "success" && data.Length > 1) {
-				int uid = int.Parse (data[1]);
+			if (data[0] == "success" && data.Length > 1 && int.TryParse (data[1], out int uid)) {
 				PlayerPrefs.SetInt ("RANKUID", uid);
 			}
 		}

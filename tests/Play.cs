@@ -8,6 +8,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -66,6 +68,28 @@ public static class Play
             Server.Start();
             Environment.SetEnvironmentVariable("WWW_SERVER", "http://127.0.0.1:" + port);
         }
+    }
+
+    static HttpListener replier;
+
+    // Points WWW at a server that answers every request with this text.
+    public static void Reply(string text)
+    {
+        replier?.Close();
+        int port = FreePort();
+        HttpListener l = replier = new HttpListener();
+        l.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        l.Start();
+        Task.Run(() =>
+        {
+            while (l.IsListening)
+            {
+                HttpListenerContext c = l.GetContext();
+                c.Response.OutputStream.Write(Encoding.UTF8.GetBytes(text));
+                c.Response.Close();
+            }
+        });
+        Environment.SetEnvironmentVariable("WWW_SERVER", "http://127.0.0.1:" + port);
     }
 
     // Runs frames until the condition holds or the seconds pass; says whether it held.

@@ -77,6 +77,15 @@ public class RankingTests
         ToRanking("RankChk");
         Play.Click("tapBackBtn");
         Play.Scene("Result");
+
+        int uid = PlayerPrefs.GetInt("RANKUID");
+        Play.Reply("success,");
+        ToRanking("RankChk");
+        Host.Tap("PolicyToggle");
+        Play.Click("tapAddBtn");
+        Assert.True(Play.Until(() => Engine.SceneName == "Rank", 3));
+        Assert.Equal(1, PlayerPrefs.GetInt("POLICYOK"));
+        Assert.Equal(uid, PlayerPrefs.GetInt("RANKUID"));
     }
 
     [Fact]
@@ -163,6 +172,15 @@ public class RankingTests
         Assert.Equal("Tama", Play.Text("NameT"));
         Host.Press(new Vector3(10, 10));
         Assert.True(Play.Until(() => Y("FailedPanel") == -2000, 1));
+
+        Play.Reply("success,");
+        Play.Click("SlideInFirst");
+        Assert.True(Play.Until(() => Y("NamePanel") == 0, 1));
+        Play.Click("tapAddBtn");
+        Assert.True(Play.Until(() => Y("SuccessPanel") == 0, 2));
+        Host.Press(new Vector3(10, 10));
+        Assert.True(Play.Until(() => Y("SuccessPanel") == -2000, 1));
+        Assert.Equal(1, PlayerPrefs.GetInt("RANKUID"));
 
         Play.Click("SlideInFirst");
         Assert.True(Play.Until(() => Y("NamePanel") == 0, 1));
