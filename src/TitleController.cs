@@ -90,7 +90,7 @@ public class TitleController : MonoBehaviour{
     
 	public void OnSoundButtonClicked()
 	{
-		if( noTapFlg == true || FDManager.nowFadeFlg == true){return;}
+		if( noTapFlg == true || FDManager.nowFadeFlg == true){soundTgl.isOn = SoundManager.soundOnFlg == 0; return;}
 		noTapFlg = true;
 
 		// When turning sound on, the flag flips first because PlayBGM and PlaySE refuse while it

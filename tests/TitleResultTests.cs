@@ -49,6 +49,11 @@ public class TitleResultTests
         Assert.Equal(1, PlayerPrefs.GetInt("SOUND_FLG", 1));
         Assert.True(Music.isPlaying);
         Assert.Equal("title", Music.clip.name);
+
+        Play.Click("OnOtherAppButtonClicked");
+        Host.Tap("SoundToggle");
+        Assert.False(Play.Find("SoundToggle").GetComponent<Toggle>().isOn);
+        Assert.True(Music.isPlaying);
     }
 
     [Fact]
