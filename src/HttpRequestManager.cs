@@ -74,7 +74,7 @@ public class HttpRequestManager : MonoBehaviour
             string[] allTxt = www.text.Split('|');
 
             bannerURL = allTxt[0];
-            appURL = allTxt[1];
+            appURL = allTxt.Length > 1 ? allTxt[1] : string.Empty;
 
             if (bannerURL != string.Empty && appURL != string.Empty)
             {
@@ -120,7 +120,7 @@ public class HttpRequestManager : MonoBehaviour
                 CommonItem.tweetURL += System.Environment.NewLine;
                 CommonItem.tweetURL = CommonItem.tweetURL + "ios：" + allTxt[0];
             }
-            if (allTxt[1] != "NON")
+            if (allTxt.Length > 1 && allTxt[1] != "NON")
             {
                 CommonItem.tweetURL += System.Environment.NewLine;
                 CommonItem.tweetURL = CommonItem.tweetURL + "Android：" + allTxt[1]; 

@@ -229,7 +229,7 @@ public class ResultController : MonoBehaviour
 	public void afterSE3()
 	{
 		//アプリのlinkページへ遷移
-		Application.OpenURL("https://play.google.com/store/apps/details?id=info.bravilin.nekosusi2&amp;hl=ja");
+		Application.OpenURL("https://play.google.com/store/apps/details?id=info.bravilin.nekosusi2&hl=ja");
 		noTapFlg = false;
 	}
 
@@ -253,7 +253,7 @@ public class ResultController : MonoBehaviour
 			//0 アプリ数,
 
 			string[] data = (string[])www.text.Split(","[0]);
-			if(data[0] != "error" && data[0] != string.Empty){
+			if(data[0].ToLower() != "error" && data[0] != string.Empty){
 
 				int appCnt = PlayerPrefs.GetInt ("APPCNT", 0);
 				newAppCnt = int.Parse(data[0]);

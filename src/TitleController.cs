@@ -148,7 +148,7 @@ public class TitleController : MonoBehaviour{
 			//0 アプリ数,
 
 			string[] data = (string[])www.text.Split(","[0]);
-			if(data[0] != "error" && data[0] != string.Empty){
+			if(data[0].ToLower() != "error" && data[0] != string.Empty){
 			
 				int appCnt = PlayerPrefs.GetInt ("APPCNT", 0);
 				newAppCnt = int.Parse(data[0]);
