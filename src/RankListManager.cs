@@ -152,7 +152,7 @@ public class RankListManager : MonoBehaviour {
                         }
                         name_label.text = list_data[1];
                         score_label.text = list_data[2] + list_data[3];
-                        obj = Instantiate(row1) as GameObject;
+                        obj = Instantiate(row1);
                     }
                     else
                     {
@@ -181,7 +181,7 @@ public class RankListManager : MonoBehaviour {
                         }
                         name_label.text = list_data[1];
                         score_label.text = list_data[2] + list_data[3];
-                        obj = Instantiate(row2) as GameObject;
+                        obj = Instantiate(row2);
                     }
 
                     obj.transform.SetParent(scrollViewT.transform);
@@ -281,7 +281,7 @@ public class RankListManager : MonoBehaviour {
                         }
                         name_label.text = list_data[1];
                         score_label.text = list_data[2] + list_data[3];
-                        obj = Instantiate(row1) as GameObject;
+                        obj = Instantiate(row1);
                     }
                     else
                     {
@@ -310,7 +310,7 @@ public class RankListManager : MonoBehaviour {
                         }
                         name_label.text = list_data[1];
                         score_label.text = list_data[2] + list_data[3];
-                        obj = Instantiate(row2) as GameObject;
+                        obj = Instantiate(row2);
                     }
 
                     obj.transform.SetParent(scrollViewW.transform);

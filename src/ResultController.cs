@@ -252,7 +252,7 @@ public class ResultController : MonoBehaviour
 			//アプリがないとERROR,
 			//0 アプリ数,
 
-			string[] data = (string[])www.text.Split(","[0]);
+			string[] data = www.text.Split(',');
 			if(data[0].ToLower() != "error" && data[0] != string.Empty){
 
 				int appCnt = PlayerPrefs.GetInt ("APPCNT", 0);
@@ -281,7 +281,7 @@ public class ResultController : MonoBehaviour
 			Debug.Log("ランキング更新失敗");
 		} else if (www.isDone) {
 			
-			string[] data = (string[])www.text.Split(","[0]);
+			string[] data = www.text.Split(',');
 			if (data[0] == "success" && data.Length > 1 && int.TryParse (data[1], out int uid)) {
 				PlayerPrefs.SetInt ("RANKUID", uid);
 			}

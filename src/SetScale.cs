@@ -43,7 +43,7 @@ public class SetScale : MonoBehaviour {
         float mySizeY = mySR.sprite.bounds.size.y;
 
         // 画面いっぱいにするための拡大率
-        xScale = (float)(worldWidth / mySizeX);
+        xScale = worldWidth / mySizeX;
 
 		// 画像を引き延ばす
 		transform.localScale = new Vector2(xScale, xScale);

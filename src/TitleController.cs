@@ -147,7 +147,7 @@ public class TitleController : MonoBehaviour{
 			//アプリがないと ERROR,
 			//0 アプリ数,
 
-			string[] data = (string[])www.text.Split(","[0]);
+			string[] data = www.text.Split(',');
 			if(data[0].ToLower() != "error" && data[0] != string.Empty){
 			
 				int appCnt = PlayerPrefs.GetInt ("APPCNT", 0);
