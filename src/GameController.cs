@@ -441,7 +441,7 @@ public class GameController : MonoBehaviour
         if (afterMuseFlg)
         {
             afterMuseFlg = false;
-            catR.color = new Color(255f, 255f, 255f, 255f); ;
+            catR.color = new Color(255f, 255f, 255f, 255f);
             catRL2.color = new Color(255f, 255f, 255f, 0f);
             kouhunLevelCnt = 0;
             kouhunLevel = 0;
@@ -1004,9 +1004,7 @@ public class GameController : MonoBehaviour
         setShowHash.Add("oncompletetarget", this.gameObject);
         iTween.ScaleTo(ready, setShowHash);
 
-        FadeNoDestroy fnd;
-        fnd = ready.GetComponent<FadeNoDestroy>();
-        fnd.enabled = true;
+        ready.GetComponent<FadeNoDestroy>().enabled = true;
     }
 
     private void goAnime()

@@ -72,8 +72,7 @@ public class ResultController : MonoBehaviour
 				// REVIEWNO becomes 1 once the player accepts the prompt, after which no counting
 				// or prompting happens.
 				if(reviewNo == 0){
-					int checkReviewCnt = 0;
-					checkReviewCnt = 3;
+					int checkReviewCnt = 3;
 
 					int reviewCnt = PlayerPrefs.GetInt("REVIEWCNT",1);
 					// REVIEWCNT starts at 1 and counts new best scores, so the panel appears on
