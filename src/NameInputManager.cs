@@ -54,7 +54,7 @@ public class NameInputManager : MonoBehaviour {
             {
                 updateTapOKFlg = false;
 
-                SoundManager.Instance.PlaySE(0);
+                SoundManager.Instance.PlaySE(SoundManager.Se.se00);
                 FDManager.halfFadeOut();
                 RankListManager.noNameInputFlg = false;
 
@@ -79,7 +79,7 @@ public class NameInputManager : MonoBehaviour {
             return;
         }
 
-        SoundManager.Instance.PlaySE(0);
+        SoundManager.Instance.PlaySE(SoundManager.Se.se00);
         RankListManager.noNameInputFlg = true;
 
         SlideIn(namePanel, true);
@@ -139,7 +139,7 @@ public class NameInputManager : MonoBehaviour {
 
         noAddTapFlg = true;
 
-        SoundManager.Instance.PlaySE(0);
+        SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 
         string str = string.Empty;
         // A blank or whitespace-only name falls back to a fixed default; the same rule is repeated
@@ -172,7 +172,7 @@ public class NameInputManager : MonoBehaviour {
         FDManager.halfFadeOut();
         RankListManager.noNameInputFlg = false;
 
-        SoundManager.Instance.PlaySE(0);
+        SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 
         SlideOut(namePanel, true);
     }

@@ -48,7 +48,7 @@ public class RankChk : MonoBehaviour
             if (nextOKFlg)
             {
                 nextOKFlg = false;
-                SoundManager.Instance.PlaySE(0);
+                SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 
                 // Only the failed panel is dismissed; the success panel remains until loadNext
                 // leaves the scene.
@@ -73,7 +73,7 @@ public class RankChk : MonoBehaviour
 
         noTapFlg = true;
 
-        SoundManager.Instance.PlaySE(0);
+        SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 
         // The 0.4 s delay lets the sound effect play before the browser opens; Invoke finds
         // afterSE1 by name, so renaming it breaks this.
@@ -97,7 +97,7 @@ public class RankChk : MonoBehaviour
 
         noTapFlg = true;
 
-        SoundManager.Instance.PlaySE(0);
+        SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 
         string str = string.Empty;
         if (nameText.text.Trim() == string.Empty)
@@ -123,7 +123,7 @@ public class RankChk : MonoBehaviour
 
         noTapFlg = true;
 
-        SoundManager.Instance.PlaySE(0);
+        SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 
         // A rankSeniKbn of 0 returns to the title scene; any other value goes to the result scene.
         if (CommonItem.rankSeniKbn == 0)         //非アップデート

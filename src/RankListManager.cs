@@ -334,7 +334,7 @@ public class RankListManager : MonoBehaviour {
             return;
         }
         noTapFlg = true;
-        SoundManager.Instance.PlaySE(0);
+        SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 
         rankSetT.SetActive(false);
         scViewT.SetActive(false);
@@ -357,7 +357,7 @@ public class RankListManager : MonoBehaviour {
             return;
         }
         noTapFlg = true;
-        SoundManager.Instance.PlaySE(0);
+        SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 
         rankSetT.SetActive(true);
         scViewT.SetActive(true);
@@ -380,7 +380,7 @@ public class RankListManager : MonoBehaviour {
             return;
         }
         noTapFlg = true;
-        SoundManager.Instance.PlaySE(0);
+        SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 
         if (CommonItem.rankSeniKbn == 0)
         {

@@ -45,7 +45,7 @@ public class ResultController : MonoBehaviour
 	void Start()
 	{
 		FDManager.sceneFade();
-		SoundManager.Instance.PlayBGM(2);
+		SoundManager.Instance.PlayBGM(SoundManager.Bgm.part3);
 		nowScoreTxt.text = CommonItem.nowScore.ToString();
 
 		// Score bookkeeping and the upload only run when CommonItem.rankSeniKbn is 0; the rank
@@ -66,7 +66,7 @@ public class ResultController : MonoBehaviour
 				PlayerPrefs.SetInt("1STSCORE",nowScore);
 				PlayerPrefs.SetInt("2NDSCORE",firstRank);
 				PlayerPrefs.SetInt("3RDSCORE",secondRank);
-				SoundManager.Instance.PlaySE(1);
+				SoundManager.Instance.PlaySE(SoundManager.Se.se01);
 
 				int reviewNo = PlayerPrefs.GetInt("REVIEWNO",0);
 				// REVIEWNO becomes 1 once the player accepts the prompt, after which no counting
@@ -116,7 +116,7 @@ public class ResultController : MonoBehaviour
 		if( noTapFlg == true || FDManager.nowFadeFlg == true){return;}
 		noTapFlg = true;
 
-		SoundManager.Instance.PlaySE(0);
+		SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 		AdMob.bannerView.Hide ();
 
 		// noTapFlg is not cleared because the scene is changing.
@@ -127,7 +127,7 @@ public class ResultController : MonoBehaviour
 		if( noTapFlg == true || FDManager.nowFadeFlg == true){return;}
 		noTapFlg = true;
 
-		SoundManager.Instance.PlaySE(0);
+		SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 		if(newAppFlg)
 		{
 			newAppFlg = false;
@@ -146,7 +146,7 @@ public class ResultController : MonoBehaviour
 		if( noTapFlg == true || FDManager.nowFadeFlg == true){return;}
 		noTapFlg = true;
 
-		SoundManager.Instance.PlaySE(0);
+		SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 		CommonItem.rankSeniKbn = 1;
 		FDManager.nextScene(FDManager.sceneid.rank);
 	}
@@ -155,7 +155,7 @@ public class ResultController : MonoBehaviour
 	{
 		if( noTapFlg == true || FDManager.nowFadeFlg == true){return;}
 		noTapFlg = true;
-		SoundManager.Instance.PlaySE(0);
+		SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 		StartCoroutine (Share ());
 	}
 
@@ -203,7 +203,7 @@ public class ResultController : MonoBehaviour
 	{
 		if( noTapFlg == true || FDManager.nowFadeFlg == true){return;}
 		noTapFlg = true;
-		SoundManager.Instance.PlaySE(0);
+		SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 		Invoke("afterSE2",0.4f);
 	}
 
@@ -347,7 +347,7 @@ public class ResultController : MonoBehaviour
 	public void reviewOKClicked(){
 		if( noTapFlg == true || FDManager.nowFadeFlg == true){return;}
 		noTapFlg = true;
-		SoundManager.Instance.PlaySE(0);
+		SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 		// Setting REVIEWNO stops all later prompting in Start.
 		PlayerPrefs.SetInt("REVIEWNO",1);
 		SlideOut();
@@ -357,7 +357,7 @@ public class ResultController : MonoBehaviour
 	public void reviewNGClicked(){
 		if( noTapFlg == true || FDManager.nowFadeFlg == true){return;}
 		noTapFlg = true;
-		SoundManager.Instance.PlaySE(0);
+		SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 		SlideOut();
 		// Declining leaves REVIEWNO at 0, so the prompt can return at the next multiple of three
 		// new best scores.

@@ -54,7 +54,7 @@ public class TitleController : MonoBehaviour{
 		if( noTapFlg == true || FDManager.nowFadeFlg == true){return;}
 		noTapFlg = true;
 
-		SoundManager.Instance.PlaySE(0);
+		SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 		AdMob.bannerView.Hide ();
 
 		FDManager.nextScene (FDManager.sceneid.game);
@@ -65,7 +65,7 @@ public class TitleController : MonoBehaviour{
 		if( noTapFlg == true || FDManager.nowFadeFlg == true){return;}
 		noTapFlg = true;
 
-		SoundManager.Instance.PlaySE(0);
+		SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 		// Marks the ranking scene as entered from the title, so the results screen's score
 		// handling is not involved.
 		CommonItem.rankSeniKbn = 0;
@@ -77,7 +77,7 @@ public class TitleController : MonoBehaviour{
 		if( noTapFlg == true || FDManager.nowFadeFlg == true){return;}
 		noTapFlg = true;
 
-		SoundManager.Instance.PlaySE(0);
+		SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 		if(newAppFlg)
 		{
 			newAppFlg = false;
@@ -99,7 +99,7 @@ public class TitleController : MonoBehaviour{
 		if(!soundTgl.isOn){
 			SoundManager.Instance.updateSoundFlg();
 			SoundManager.Instance.PlayBGM(0);
-			SoundManager.Instance.PlaySE(0);
+			SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 		}else{
 			SoundManager.Instance.StopBGM();
 			SoundManager.Instance.updateSoundFlg();
@@ -111,7 +111,7 @@ public class TitleController : MonoBehaviour{
 	{
 		if( noTapFlg == true || FDManager.nowFadeFlg == true){return;}
 		noTapFlg = true;
-		SoundManager.Instance.PlaySE(0);
+		SoundManager.Instance.PlaySE(SoundManager.Se.se00);
 		Invoke("afterSE2",0.4f);
 	}
 
