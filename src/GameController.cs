@@ -772,13 +772,13 @@ public class GameController : MonoBehaviour
             catAnimeL1.SetBool("end", true);
             catAnimeL2.SetBool("end", true);
             catAnimeB.SetBool("end", true);
-            Hashtable tashiScaleHash = new Hashtable();
-            tashiScaleHash.Add("x", 0f);
-            tashiScaleHash.Add("time", 0.1f);
-            tashiScaleHash.Add("easeType", iTween.EaseType.linear);
-            tashiScaleHash.Add("oncompletetarget", this.gameObject);
-            tashiScaleHash.Add("isLocal", true);
-            iTween.MoveTo(taisyoObj, tashiScaleHash);
+            Hashtable tashiMoveHash = new Hashtable();
+            tashiMoveHash.Add("x", 0f);
+            tashiMoveHash.Add("time", 0.1f);
+            tashiMoveHash.Add("easeType", iTween.EaseType.linear);
+            tashiMoveHash.Add("oncompletetarget", this.gameObject);
+            tashiMoveHash.Add("isLocal", true);
+            iTween.MoveTo(taisyoObj, tashiMoveHash);
             iTween.Stop(odai, "scale");
             if (bonusFlg)
             {
@@ -931,12 +931,12 @@ public class GameController : MonoBehaviour
             odaiKind[odaiIdx] = wkKindList[randNum];
         }
         odaiSusi[odaiIdx].GetComponent<SpriteRenderer>().sprite = susineta[odaiKind[odaiIdx]];
-        Hashtable ptAnimeHash = new Hashtable();
-        ptAnimeHash.Add("x", SetScale.xScale);
-        ptAnimeHash.Add("y", SetScale.xScale);
-        ptAnimeHash.Add("time", 0.4f);
-        ptAnimeHash.Add("easeType", iTween.EaseType.easeOutBack);
-        iTween.ScaleTo(odaiSusi[odaiIdx], ptAnimeHash);
+        Hashtable odaiSusiScaleHash = new Hashtable();
+        odaiSusiScaleHash.Add("x", SetScale.xScale);
+        odaiSusiScaleHash.Add("y", SetScale.xScale);
+        odaiSusiScaleHash.Add("time", 0.4f);
+        odaiSusiScaleHash.Add("easeType", iTween.EaseType.easeOutBack);
+        iTween.ScaleTo(odaiSusi[odaiIdx], odaiSusiScaleHash);
     }
 
     private void afterMissTap()

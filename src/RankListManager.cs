@@ -54,16 +54,16 @@ public class RankListManager : MonoBehaviour {
         //ScrollViewのサイズ
 		float setHeight = GameObject.Find ("Canvas").GetComponent<RectTransform> ().sizeDelta.y - 112.5f - 402.18f - safeAreaMargin;
 
-        RectTransform inRect = GameObject.Find("ScrollViewW").GetComponent<RectTransform>();
-        Vector2 sizeW = inRect.sizeDelta;
+        RectTransform rectW = GameObject.Find("ScrollViewW").GetComponent<RectTransform>();
+        Vector2 sizeW = rectW.sizeDelta;
         sizeW.y = setHeight;
-        inRect.transform.GetComponent<RectTransform>().sizeDelta = sizeW;
+        rectW.transform.GetComponent<RectTransform>().sizeDelta = sizeW;
 
         //ScrollViewのサイズ
-        RectTransform dlRect = GameObject.Find("ScrollViewT").GetComponent<RectTransform>();
-        Vector2 sizeT = dlRect.sizeDelta;
+        RectTransform rectT = GameObject.Find("ScrollViewT").GetComponent<RectTransform>();
+        Vector2 sizeT = rectT.sizeDelta;
         sizeT.y = setHeight;
-        dlRect.transform.GetComponent<RectTransform>().sizeDelta = sizeT;
+        rectT.transform.GetComponent<RectTransform>().sizeDelta = sizeT;
 
         // ユーザーIDを取得
         uid = PlayerPrefs.GetInt("RANKUID");
@@ -343,8 +343,8 @@ public class RankListManager : MonoBehaviour {
         scViewW.SetActive(true);
 
         //スクロールの位置調整
-        ScrollRect tSnap = scViewW.GetComponent<ScrollRect>();
-        tSnap.verticalNormalizedPosition = 1;
+        ScrollRect wSnap = scViewW.GetComponent<ScrollRect>();
+        wSnap.verticalNormalizedPosition = 1;
 
         noTapFlg = false;
     }
@@ -363,8 +363,8 @@ public class RankListManager : MonoBehaviour {
         scViewT.SetActive(true);
 
         //スクロールの位置調整
-        ScrollRect wSnap = scViewT.GetComponent<ScrollRect>();
-        wSnap.verticalNormalizedPosition = 1;
+        ScrollRect tSnap = scViewT.GetComponent<ScrollRect>();
+        tSnap.verticalNormalizedPosition = 1;
 
         rankSetW.SetActive(false);
         scViewW.SetActive(false);
